@@ -1,0 +1,15 @@
+namespace AgentOutlookAddIn.Gui.Forms {
+    internal class FormAskMeDotNet : IFormAskMe {
+        private FormAskMe form;
+
+        public FormAskMeDotNet(FormAskMe _form) {
+            form = _form;
+        }
+
+        public bool ShowDialog() {
+            // Only a Yes result counts as consent; No, Cancel or closing the dialog all return
+            // false.
+            return form.ShowDialog() == System.Windows.Forms.DialogResult.Yes;
+        }
+    }
+}
