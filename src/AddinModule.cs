@@ -14,11 +14,8 @@ using AgentOutlookAddIn.Gui.Forms;
 using AgentOutlookAddIn.Gui;
 using AgentOutlookAddIn.AddinState;
 using System.Runtime.InteropServices;
-using AgentOutlookAddIn.CommandManagers.OutlookCommandLine.UploadWithClawdrive;
-using AgentOutlookAddIn.Command;
 using System.Threading;
-using AgentOutlookAddIn.CommandManagers.OutlookCommandLine.ConvertAttachments;
-using AgentOutlookAddIn.WaitingForm;
+using EventHandler = System.EventHandler;
 using AgentOutlookAddIn.NetworkObjects;
 using AgentOutlookAddIn.DataConnection;
 using AgentOutlookAddIn.ServerMirrors;
@@ -415,6 +412,7 @@ namespace AgentOutlookAddIn
         private void adxOutlookEvents_ExplorerSelectionChange(object sender, object explorer)
         {
             TryInit(false);
+            ConnectToSelectedItem(explorer);
         }
         private void adxOutlookEvents_ExplorerClose(object sender, object explorer)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AgentOutlookAddIn.Gui.Forms;
-using AddinModule;
 using System.IO;
 using System.Drawing;
 

@@ -280,9 +280,9 @@ namespace AgentOutlookAddIn
         private void RefreshDoc(HtmlDocument doc)
         {
             Type myType = doc.DocumentNode.GetType();
-            FieldInfo FieldInnerChanged = myType.GetField("_innerchanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo FieldInnerChanged = myType.GetField("_changed", BindingFlags.Instance | BindingFlags.NonPublic);
             FieldInnerChanged.SetValue(doc.DocumentNode, true);
-            FieldInfo FieldChanged = myType.GetField("_outerchanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo FieldChanged = myType.GetField("_changed", BindingFlags.Instance | BindingFlags.NonPublic);
             FieldChanged.SetValue(doc.DocumentNode, true);
         }
 

@@ -26,7 +26,7 @@ namespace AgentOutlookAddIn
         /// </summary>
         public bool Contains(Cid cid)
         {
-            for (int i = 1; i < mail.Attachments.Count; i++)
+            for (int i = 1; i <= mail.Attachments.Count; i++)
             {
                 if ((mail.Attachments[i].MimeTag) == "image/png")
                 {

@@ -1,7 +1,6 @@
 using AgentOutlookAddIn.ComAccessors;
 using AgentOutlookAddIn.NetworkObjects;
 using AgentOutlookAddIn.ServerMirrors;
-using AddinModule;
 
 namespace AgentOutlookAddIn
 {
@@ -43,7 +42,7 @@ namespace AgentOutlookAddIn
             }
         }
 
-        public System.Collections.Generic.List<NetworkObjects.SyncStatus> GetSyncStatus()
+        public System.Collections.Generic.List<SyncStatus> GetSyncStatus()
         {
             return this.upload.GetMailFilesSyncStatus();
         }

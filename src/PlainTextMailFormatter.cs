@@ -106,7 +106,7 @@ namespace AgentOutlookAddIn
 
         public void AddInvitationToHeader(string invitation)
         {
-            this.header = mail.Body.Replace(url, invitation);
+            this.header = this.header.Replace(url, invitation);
             this.mail.Body = header + bodyAfterHeader;
         }
     }

@@ -13,7 +13,7 @@ using AgentOutlookAddIn.UsageOperations.Settings;
 using AgentOutlookAddIn.UsageOperations.InOutbox;
 using AgentOutlookAddIn.UsageOperations.Visibility;
 using System.Runtime.InteropServices;
-using AddinModule;
+using static AgentOutlookAddIn.AddinModule;
 
 namespace AgentOutlookAddIn.AddinState
 {

@@ -105,7 +105,7 @@ namespace AgentOutlookAddIn.AddinState
                 }
             }
             else if (TheApplicationConfig.TheServerType.TheMode != NetworkObjects.ServerType.Mode.portal ||
-                TheApplicationConfig.TheCloudFolderService.CurrentState != NetworkObjects.CloudFolderService.State.running ||
+                TheApplicationConfig.TheCloudFolderService.CurrentState != NetworkObjects.CloudFolderService.State.OK ||
                 !TheApplicationConfig.ThePluginSettings.enabled ||                
                 !TheApplicationConfig.TheInvitationPublicLinkAllowedMode.InvitationsAllowedEnabled ||
                 !TheApplicationConfig.TheInvitationPublicLinkAllowedMode.PublicInvitationsAllowedEnabled)

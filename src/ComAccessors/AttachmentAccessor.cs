@@ -5,6 +5,8 @@ using System.Runtime.CompilerServices;
 
 namespace AgentOutlookAddIn.ComAccessors
 {
+	using Attachment = Microsoft.Office.Interop.Outlook.Attachment;
+
 	/// <summary>
 	/// Wraps an Outlook attachment. The finalizer releases the COM reference; ReleaseComObject
 	/// lowers the count shared by every managed reference to that object.

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
-using ITeldenixAOL;
 using AgentOutlookAddIn.NetworkObjects;
 using AgentOutlookAddIn.DataConnection;
 using AgentOutlookAddIn.Network.DataProtocols;
@@ -86,9 +85,9 @@ namespace AgentOutlookAddIn.ServerMirrors
             return cloudSyncMode;
         }
 
-        public SyncStatus GetSyncStatus()
+        public NetworkObjects.SyncStatus GetSyncStatus()
         {
-            SyncStatus status = new SyncStatus();
+            NetworkObjects.SyncStatus status = new NetworkObjects.SyncStatus();
             status.Deserialize(XDocument.Parse(dataConnection.Post("/admingui/api/config/cloudsync", DataSetBuilder.FormatGetCloudSyncStatus().ToString())).Root);
 
             return status;

@@ -7,7 +7,7 @@ namespace AgentOutlookAddIn.ServerMirrors
     /// Keeps a local copy of the sync status, updated from agent events and refreshed on a switch
     /// to portal mode.
     /// </summary>
-    public class SyncStatusMirror : SyncStatus
+    public class SyncStatusMirror : NetworkObjects.SyncStatus
     {
         private readonly ServerCommunicationImpl serverCommunication;
         private readonly ServerType serverType;
@@ -28,13 +28,13 @@ namespace AgentOutlookAddIn.ServerMirrors
             // Only portal mode fetches a fresh status; other modes keep the last value.
             if (this.serverType.TheMode == ServerType.Mode.portal)
             {
-                SyncStatus ss = serverCommunication.GetSyncStatus();
+                NetworkObjects.SyncStatus ss = serverCommunication.GetSyncStatus();
                 this.Status = ss.Status;
                 this.OnChange();
             }
         }
 
-        void SyncStatus_Changed(object sender, EventArgsDeserializable<SyncStatus> e)
+        void SyncStatus_Changed(object sender, EventArgsDeserializable<NetworkObjects.SyncStatus> e)
         {
             this.Status = e.TheObject.Status;
             this.OnChange();   

@@ -1,8 +1,8 @@
 namespace AgentOutlookAddIn.Gui.Forms {
     internal class FormAskMeDotNet : IFormAskMe {
-        private FormAskMe form;
+        private FormAsk form;
 
-        public FormAskMeDotNet(FormAskMe _form) {
+        public FormAskMeDotNet(FormAsk _form) {
             form = _form;
         }
 

@@ -11,7 +11,7 @@ namespace AgentOutlookAddIn.ServerEvents.Events
     /// </summary>
     class EventSyncStatusChanged : IServerEventDeserializer, IServerEventNotifier
     {
-        public delegate void EventHandler(object sender, EventArgsDeserializable<SyncStatus> syncStatusArgs);
+        public delegate void EventHandler(object sender, EventArgsDeserializable<NetworkObjects.SyncStatus> syncStatusArgs);
         public const string Id = "SyncStatus";
 
         /// <summary>
@@ -30,8 +30,8 @@ namespace AgentOutlookAddIn.ServerEvents.Events
         {
             // eventData must be the SyncStatus produced by Deserialize; anything else throws
             // InvalidCastException.
-            SyncStatus syncStatus = (SyncStatus)eventData;
-            EventArgsDeserializable<SyncStatus> syncStatusArgs = new EventArgsDeserializable<SyncStatus>(syncStatus);
+            NetworkObjects.SyncStatus syncStatus = (NetworkObjects.SyncStatus)eventData;
+            EventArgsDeserializable<NetworkObjects.SyncStatus> syncStatusArgs = new EventArgsDeserializable<NetworkObjects.SyncStatus>(syncStatus);
             // The handler list is copied to a local first, so an unsubscribe on another thread
             // can't empty it between the null check and the call.
             EventHandler bh = syncStatusChangedHandlers;
@@ -42,7 +42,7 @@ namespace AgentOutlookAddIn.ServerEvents.Events
         }
         public Object Deserialize(XElement theParams)
         {
-            SyncStatus syncStatus = new SyncStatus();
+            NetworkObjects.SyncStatus syncStatus = new NetworkObjects.SyncStatus();
             syncStatus.Deserialize(theParams);
             return syncStatus;
         }

@@ -9,10 +9,10 @@ namespace AgentOutlookAddIn.UsageOperations.InOutbox
     /// </summary>
     class OperationInOutboxIgnore : IOperationInOutbox
     {
-        public void HandlePendingMail(MailItemAccessor mail, UserSessionAccessor session, out List<ComAccessors.SyncStatus> mailSyncStatus, out bool isMailSent)
+        public void HandlePendingMail(MailItemAccessor mail, UserSessionAccessor session, out List<SyncStatus> mailSyncStatus, out bool isMailSent)
         {
             isMailSent = false;
-            mailSyncStatus = new List<ComAccessors.SyncStatus>();
+            mailSyncStatus = new List<SyncStatus>();
         }
     }
 }

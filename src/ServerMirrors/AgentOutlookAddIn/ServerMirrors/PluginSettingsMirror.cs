@@ -2,7 +2,7 @@ using AgentOutlookAddIn.NetworkObjects;
 using System;
 using AgentOutlookAddIn.ServerEvents.Events;
 
-namespace AgentOutlookAddIn.ServerMirrors.AgentOutlookAddIn.ServerMirrors
+namespace AgentOutlookAddIn.ServerMirrors
 {
     /// <summary>
     /// Local copy of the plug-in settings, kept in step with the server through the push event and

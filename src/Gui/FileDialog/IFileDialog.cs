@@ -1,0 +1,8 @@
+namespace AgentOutlookAddIn.Gui.FileDialog
+{
+    public interface IFileDialog
+    {
+        bool ShowDialog();
+        string[] FileNames { get; }
+    }
+}

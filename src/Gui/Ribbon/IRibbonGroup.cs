@@ -1,0 +1,7 @@
+namespace AgentOutlookAddIn.Gui.Ribbon
+{
+    public interface IRibbonGroup
+    {
+        bool Visible { get; set; }
+    }
+}

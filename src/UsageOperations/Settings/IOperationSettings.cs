@@ -1,0 +1,7 @@
+namespace AgentOutlookAddIn.UsageOperations.Settings
+{
+    public interface IOperationSettings
+    {
+        void ShowDialog();
+    }
+}

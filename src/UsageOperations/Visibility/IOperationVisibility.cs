@@ -1,0 +1,7 @@
+namespace AgentOutlookAddIn.UsageOperations.Visibility
+{
+    public interface IOperationVisibility
+    {
+        void Toggle();
+    }
+}
