@@ -243,7 +243,8 @@ namespace AgentOutlookAddIn.DataConnection
         private string DoHttpMethod(string method, string uri, string content)
         {
             WebRequest webReq = CreateRequest(method, uri, content);
-            WebResponse webResp = webReq.GetResponse();
+            using (WebResponse webResp = webReq.GetResponse())
+            {
             if (webResp == null)
             {
                 throw new WebException("Response is empty");
@@ -252,6 +253,7 @@ namespace AgentOutlookAddIn.DataConnection
             if (webResp.Headers["X-BELTAZA-TOKEN"] != null)
                 token = webResp.Headers["X-BELTAZA-TOKEN"];
             return new StreamReader(webResp.GetResponseStream()).ReadToEnd().Trim();
+            }
         }
 
         private WebRequest CreateRequest(string method, string uri, string content)
@@ -303,7 +305,9 @@ namespace AgentOutlookAddIn.DataConnection
                     String errMessage = "";
                     try
                     {
-                        string strResponse = new StreamReader(((WebException)ex).Response.GetResponseStream()).ReadToEnd().Trim();
+                        string strResponse;
+                        using (WebResponse errorResp = ((WebException)ex).Response)
+                            strResponse = new StreamReader(errorResp.GetResponseStream()).ReadToEnd().Trim();
                         errMessage = DataSetParser.GetValByAtt(System.Xml.Linq.XDocument.Parse(strResponse),
                                                                     "msg");
                     }
