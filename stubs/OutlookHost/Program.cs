@@ -22,6 +22,10 @@ namespace OutlookHost
         public static void Main(string[] args)
         {
             string store = args.Length > 0 ? args[0] : "mailstore";
+            // Under Mono, HttpWebRequest.GetResponse waits on a task whose continuation goes to the
+            // synchronization context of the waiting thread; a thread that created a form would
+            // wait for itself. Outlook's threads have no such context.
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             module = new AddinModule();
             events = module.GetContainer().Components.OfType<ADXOutlookAppEvents>().Single();
             app = new Application(store, Environment.GetEnvironmentVariable("OUTLOOK_USER") ?? "user@example.com");

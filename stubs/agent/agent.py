@@ -292,8 +292,11 @@ class Handler(BaseHTTPRequestHandler):
 
 
 def control(path):
-    with urllib.request.urlopen("http://127.0.0.1:%d%s" % (conf_port(), path), data=b"", timeout=10) as answer:
-        sys.stdout.write(answer.read().decode("utf-8"))
+    try:
+        with urllib.request.urlopen("http://127.0.0.1:%d%s" % (conf_port(), path), data=b"", timeout=10) as answer:
+            sys.stdout.write(answer.read().decode("utf-8"))
+    except OSError as e:
+        sys.exit("agent not reachable: %s" % e)
 
 
 def main(argv):
