@@ -15,13 +15,26 @@ namespace OutlookHost
 {
     public static class Program
     {
-        private static Application app;
-        private static AddinModule module;
-        private static ADXOutlookAppEvents events;
-
         public static void Main(string[] args)
         {
-            string store = args.Length > 0 ? args[0] : "mailstore";
+            var host = new Host(args.Length > 0 ? args[0] : "mailstore", Console.Out);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                host.Run(line);
+            Environment.Exit(0);
+        }
+    }
+
+    public class Host
+    {
+        private readonly Application app;
+        private readonly AddinModule module;
+        private readonly ADXOutlookAppEvents events;
+        private readonly System.IO.TextWriter output;
+
+        public Host(string store, System.IO.TextWriter output)
+        {
+            this.output = output;
             // Under Mono, HttpWebRequest.GetResponse waits on a task whose continuation goes to the
             // synchronization context of the waiting thread; a thread that created a form would
             // wait for itself. Outlook's threads have no such context.
@@ -31,26 +44,30 @@ namespace OutlookHost
             app = new Application(store, Environment.GetEnvironmentVariable("OUTLOOK_USER") ?? "user@example.com");
             module.HostApplication = app;
             module.RaiseAddinStartupComplete();
-            Console.WriteLine("outlook host ready, mail store in " + store);
-
-            string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                line = line.Trim();
-                if (line.Length == 0) continue;
-                try
-                {
-                    Run(line.Split(new[] { ' ' }, 2)[0], line.Contains(" ") ? line.Substring(line.IndexOf(' ') + 1) : "");
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("error: " + e);
-                }
-            }
-            Environment.Exit(0);
+            output.WriteLine("outlook host ready, mail store in " + store);
         }
 
-        private static MailItem Current
+        public Application App { get { return app; } }
+        public AddinModule Module { get { return module; } }
+
+        /// <summary>
+        /// Runs one command line; an exception out of the add-in is printed and the host goes on.
+        /// </summary>
+        public void Run(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0) return;
+            try
+            {
+                Run(line.Split(new[] { ' ' }, 2)[0], line.Contains(" ") ? line.Substring(line.IndexOf(' ') + 1) : "");
+            }
+            catch (Exception e)
+            {
+                output.WriteLine("error: " + e);
+            }
+        }
+
+        public MailItem Current
         {
             get
             {
@@ -60,7 +77,7 @@ namespace OutlookHost
             }
         }
 
-        private static void Run(string command, string arg)
+        private void Run(string command, string arg)
         {
             switch (command)
             {
@@ -77,11 +94,11 @@ namespace OutlookHost
                 case "attach":
                     var mail = Current;
                     ADXOutlookItemEvents.RaiseAttachmentAdd(mail, mail.Attachments.Add(arg));
-                    Console.WriteLine("attachments: " + mail.Attachments.Count);
+                    output.WriteLine("attachments: " + mail.Attachments.Count);
                     break;
                 case "click":
                     Button(arg).RaiseClick(app.ActiveInspector());
-                    Console.WriteLine("clicked " + arg);
+                    output.WriteLine("clicked " + arg);
                     break;
                 case "send":
                     Send();
@@ -90,7 +107,7 @@ namespace OutlookHost
                     var item = Item("outbox", arg);
                     ADXOutlookItemsEvents.RaiseItemMove(ADXOlDefaultFolders.olFolderOutbox, item);
                     item.Move(Folder("drafts"));
-                    Console.WriteLine("moved to Drafts: " + item.Subject);
+                    output.WriteLine("moved to Drafts: " + item.Subject);
                     break;
                 case "close":
                     Close();
@@ -100,7 +117,7 @@ namespace OutlookHost
                     var explorer = app.Explorers[1];
                     explorer.Selection = new Selection(Item(parts[0], parts[1]));
                     events.RaiseExplorerSelectionChange(explorer);
-                    Console.WriteLine("selected " + arg);
+                    output.WriteLine("selected " + arg);
                     break;
                 case "explorer":
                     if (arg == "close")
@@ -114,7 +131,7 @@ namespace OutlookHost
                         if (app.Explorers.Count == 0) app.Explorers.Add(new Explorer());
                         events.RaiseExplorerActivate(app.Explorers[1]);
                     }
-                    Console.WriteLine("explorers: " + app.Explorers.Count);
+                    output.WriteLine("explorers: " + app.Explorers.Count);
                     break;
                 case "ribbon":
                     PrintRibbon();
@@ -122,8 +139,8 @@ namespace OutlookHost
                 case "list":
                     int n = 0;
                     foreach (MailItem m in Folder(arg).Items)
-                        Console.WriteLine(++n + ". " + m.Subject + " | to: " + m.To + " | attachments: " + m.Attachments.Count);
-                    Console.WriteLine(arg + ": " + n + " mail(s)");
+                        output.WriteLine(++n + ". " + m.Subject + " | to: " + m.To + " | attachments: " + m.Attachments.Count);
+                    output.WriteLine(arg + ": " + n + " mail(s)");
                     break;
                 case "show":
                     var a = arg.Split(' ');
@@ -136,43 +153,43 @@ namespace OutlookHost
                     Environment.Exit(0);
                     break;
                 default:
-                    Console.WriteLine("unknown command: " + command);
+                    output.WriteLine("unknown command: " + command);
                     break;
             }
         }
 
-        private static void Open(MailItem mail)
+        private void Open(MailItem mail)
         {
             var inspector = app.Display(mail);
             events.RaiseInspectorActivate(inspector, "Drafts");
             module.adxRibbonTab.RaisePropertyChanging(ADXRibbonControlPropertyType.Enabled, inspector, true);
-            Console.WriteLine("composing " + mail.BodyFormat + " mail " + mail.EntryID);
+            output.WriteLine("composing " + mail.BodyFormat + " mail " + mail.EntryID);
         }
 
         /// <summary>
         /// Raises ItemSend; when no handler cancels it, the mail is sent. The compose window closes
         /// once the mail has left Drafts.
         /// </summary>
-        private static void Send()
+        private void Send()
         {
             var mail = Current;
             bool cancelled = events.RaiseItemSend(mail);
             if (!cancelled) mail.Send();
             var drafts = Folder("drafts");
             bool left = !drafts.Items.Cast<MailItem>().Contains(mail);
-            Console.WriteLine(cancelled ? "send cancelled by the add-in" : "sent");
+            output.WriteLine(cancelled ? "send cancelled by the add-in" : "sent");
             if (left) Close();
         }
 
-        private static void Close()
+        private void Close()
         {
             var inspector = app.ActiveInspector();
             events.RaiseInspectorClose(inspector, "Drafts");
             app.CloseInspector(inspector);
-            Console.WriteLine("closed");
+            output.WriteLine("closed");
         }
 
-        private static ADXRibbonButton Button(string name)
+        public ADXRibbonButton Button(string name)
         {
             var group = (ADXRibbonGroup)module.adxRibbonTab.Controls[0];
             var menu = (ADXRibbonMenu)group.Controls[0];
@@ -185,32 +202,32 @@ namespace OutlookHost
             throw new ArgumentException("no such button: " + name);
         }
 
-        private static void PrintRibbon()
+        private void PrintRibbon()
         {
             var group = (ADXRibbonGroup)module.adxRibbonTab.Controls[0];
             var menu = (ADXRibbonMenu)group.Controls[0];
-            Console.WriteLine("tab: " + module.adxRibbonTab.Caption);
-            Console.WriteLine("group: " + group.Caption + (group.Visible ? " (visible)" : " (hidden)"));
-            Console.WriteLine("menu: " + menu.Caption + ": " + string.Join(", ", menu.Controls.OfType<ADXRibbonButton>().Select(x => x.Caption)));
-            Console.WriteLine("button: " + group.Controls[1].Caption);
+            output.WriteLine("tab: " + module.adxRibbonTab.Caption);
+            output.WriteLine("group: " + group.Caption + (group.Visible ? " (visible)" : " (hidden)"));
+            output.WriteLine("menu: " + menu.Caption + ": " + string.Join(", ", menu.Controls.OfType<ADXRibbonButton>().Select(x => x.Caption)));
+            output.WriteLine("button: " + group.Controls[1].Caption);
         }
 
-        private static void Show(MailItem mail)
+        private void Show(MailItem mail)
         {
-            Console.WriteLine("subject: " + mail.Subject);
-            Console.WriteLine("to: " + mail.To + " | cc: " + mail.CC + " | on behalf of: " + mail.SentOnBehalfOfName);
-            Console.WriteLine("format: " + mail.BodyFormat);
-            Console.WriteLine("body:\n" + mail.Body);
-            Console.WriteLine("html:\n" + mail.HTMLBody);
+            output.WriteLine("subject: " + mail.Subject);
+            output.WriteLine("to: " + mail.To + " | cc: " + mail.CC + " | on behalf of: " + mail.SentOnBehalfOfName);
+            output.WriteLine("format: " + mail.BodyFormat);
+            output.WriteLine("body:\n" + mail.Body);
+            output.WriteLine("html:\n" + mail.HTMLBody);
             int i = 0;
             foreach (Attachment attachment in mail.Attachments)
-                Console.WriteLine("attachment " + ++i + ": " + attachment.FileName + " (" + attachment.Size + " bytes)");
+                output.WriteLine("attachment " + ++i + ": " + attachment.FileName + " (" + attachment.Size + " bytes)");
             var meta = MailMetaDataDb.Get(mail);
-            Console.WriteLine(meta == null ? "metadata: none" : "metadata: mail " + meta.MailId + ", files: "
+            output.WriteLine(meta == null ? "metadata: none" : "metadata: mail " + meta.MailId + ", files: "
                 + string.Join(", ", meta.Attachments.Select(x => x.Name + " (" + x.Size + ")")) + (meta.Sent ? ", sent" : ""));
         }
 
-        private static MAPIFolder Folder(string name)
+        public MAPIFolder Folder(string name)
         {
             switch (name.ToLowerInvariant())
             {
@@ -222,7 +239,7 @@ namespace OutlookHost
             throw new ArgumentException("folders: drafts, outbox, sent, deleted");
         }
 
-        private static MailItem Item(string folder, string number)
+        public MailItem Item(string folder, string number)
         {
             return (MailItem)Folder(folder).Items[int.Parse(number)];
         }

@@ -52,6 +52,10 @@ def params_of(body):
     return name, params
 
 
+class AgentError(Exception):
+    """An error the agent answers with its message."""
+
+
 class Agent:
     SETTINGS = ["useMode", "totallingMin", "askMe", "filesExpiry", "enabled", "emailLanguage"]
     EVENTS = {
@@ -176,6 +180,8 @@ class Agent:
             self.synced_folders.append(folder)
             return obj(att("rc", "0"), att("createFolderRC", "OK"))
         if name == "copyLink":
+            if self.state["portal"] != "Connected":
+                raise AgentError("Not connected to portal")
             share = uuid.uuid4().hex[:12]
             self.shares[share] = {"path": p["path"], "expiresOn": p["expiresOn"], "mode": p["mode"]}
             return obj(att("linkUrl", "%s/invitations?share=%s" % (self.state["serverName"], share)))
@@ -262,6 +268,8 @@ class Handler(BaseHTTPRequestHandler):
             with agent.lock:
                 text = self.route(agent, method, path, body)
             return self.answer(200, text)
+        except AgentError as e:
+            return self.answer(500, obj(att("msg", str(e))))
         except (KeyError, ET.ParseError) as e:
             return self.answer(400, obj(att("msg", "Bad request: %s" % e)))
 
