@@ -6,5 +6,5 @@ dotnet build tests/Tests.csproj -nologo -v q
 if [ "${1:-}" = test ]; then
   packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
   cd tests/bin/Debug/net48
-  MONO_IOMAP=all xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll
+  MONO_IOMAP=all xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll -noshadow
 fi

@@ -191,7 +191,7 @@ namespace AgentOutlookAddIn
             {
                 // An existing header is swapped in place, so a rebuild keeps the table where it
                 // was in the body.
-                header.FirstChild.Ancestors().First().ReplaceChild(table, header);
+                header.ParentNode.ReplaceChild(table, header);
             }
             else if (Body.FirstChild != null)
             {

@@ -108,6 +108,8 @@ namespace Tests
         public AddinFixture()
         {
             Environment.SetEnvironmentVariable("AGENT_APP_PATH", Agent.Home);
+            // The add-in keeps the first working dir it was told in a static; this one is the agent's.
+            typeof(AttachmentsFs).GetField("workingDir", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Host = new Host(Path.Combine(Agent.Home, "mailstore"), TextWriter.Synchronized(Output));
             WaitForState("AddinStateOk");
         }
@@ -120,6 +122,34 @@ namespace Tests
                 object state = context.GetType().GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context);
                 return state == null ? null : state.GetType().Name;
             }
+        }
+
+        public T Field<T>(string name)
+        {
+            return (T)typeof(AddinModule).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host.Module);
+        }
+
+        public ApplicationConfig Config { get { return Field<ApplicationConfig>("applicationConfig"); } }
+
+        /// <summary>
+        /// The files the next file dialog gives.
+        /// </summary>
+        public void ChooseFiles(params string[] files)
+        {
+            var gui = Field<AgentOutlookAddIn.Gui.GuiCollection>("guiCollection");
+            gui.FileDialog = new FakeGui { FileNames = files, Agree = true };
+        }
+
+        /// <summary>
+        /// A file of the given size in a folder of its own.
+        /// </summary>
+        public string NewFile(string name, int size)
+        {
+            string dir = Path.Combine(Agent.Home, "files", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name);
+            File.WriteAllBytes(path, new byte[size]);
+            return path;
         }
 
         public void WaitForState(string state, int seconds = 20)
