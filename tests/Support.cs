@@ -213,7 +213,7 @@ namespace Tests
 
         private void Answer(object sender, EventArgs e)
         {
-            var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+            var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !(f is FormPopup));
             if (form == null || form == lastAnswered || answers.Count == 0) return;
             lastAnswered = form;
             Seen.Add(Text(form));

@@ -178,6 +178,7 @@ class Agent:
             if folder in self.synced_folders:
                 return obj(att("rc", "1"), att("createFolderRC", "LocalFolderAlreadySynced"))
             self.synced_folders.append(folder)
+            self.queue_event("SyncFolderStatus")
             return obj(att("rc", "0"), att("createFolderRC", "OK"))
         if name == "copyLink":
             if self.state["portal"] != "Connected":
