@@ -19,6 +19,7 @@ namespace Tests
         public AttachTests(AddinFixture addin)
         {
             this.addin = addin;
+            Wait.ForPopupsToClose();
             addin.WaitForState("AddinStateOk");
         }
 

@@ -42,11 +42,15 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Waits for the up notification, which comes once the up state has fetched its token.
+        /// </summary>
         private DataConnectionContext Connect(Login login)
         {
-            var connection = new DataConnectionContext(login, new WebProxy("127.0.0.1", agent.Port), null);
+            bool up = false;
+            var connection = new DataConnectionContext(login, new WebProxy("127.0.0.1", agent.Port), () => up = true);
             connection.Init();
-            Wait.Until(connection.IsUp, 10);
+            Wait.Until(() => up, 15);
             return connection;
         }
 
@@ -80,9 +84,7 @@ namespace Tests
         public void NoSessionLogsInAgainAndAFailedLoginGoesDown()
         {
             var login = new Login(agent, () => new ConnectionInfo(null, agent.Port.ToString(), "portal"));
-            var connection = new DataConnectionContext(login, new WebProxy("127.0.0.1", agent.Port), null);
-            connection.Init();
-            Wait.Until(connection.IsUp, 10);
+            Assert.True(Connect(login).IsUp());
             Assert.Equal(2, login.Calls);
 
             var refused = new Login(agent, () => { throw new ConnectionInfoException("agent gone"); });
@@ -99,12 +101,13 @@ namespace Tests
             var login = new Login(agent,
                 () => { throw new ConnectionInfoException("not yet"); },
                 () => { throw new ConnectionInfoException("not yet"); });
-            var connection = new DataConnectionContext(login, new WebProxy("127.0.0.1", agent.Port), null);
+            bool up = false;
+            var connection = new DataConnectionContext(login, new WebProxy("127.0.0.1", agent.Port), () => up = true);
             connection.Init();
             Assert.False(connection.IsUp());
             Assert.Throws<DataConnectionDownTempEx>(() => connection.Get("/admingui/api/config/gui/language"));
 
-            Wait.Until(connection.IsUp, 15);
+            Wait.Until(() => up, 15);
             Assert.Equal(3, login.Calls);
         }
 

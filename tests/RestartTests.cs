@@ -15,7 +15,7 @@ namespace Tests
         {
             var info = new ProcessStartInfo("mono", "OutlookHost.exe \"" + store + "\"")
             {
-                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
                 WorkingDirectory = System.AppDomain.CurrentDomain.BaseDirectory
             };
             info.EnvironmentVariables["AGENT_APP_PATH"] = agent.Home;
@@ -24,9 +24,10 @@ namespace Tests
             {
                 host.StandardInput.Write(commands.Replace(";", "\n") + "\nquit\n");
                 host.StandardInput.Close();
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
-                return output;
+                var output = host.StandardOutput.ReadToEndAsync();
+                var errors = host.StandardError.ReadToEndAsync();
+                if (!host.WaitForExit(90000)) host.Kill();
+                return output.Result + errors.Result;
             }
         }
 

@@ -143,6 +143,7 @@ namespace Tests
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);
             Assert.NotEqual(earlier, field.GetValue(reminder));
+            Wait.ForPopupsToClose();
 
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);
@@ -151,6 +152,7 @@ namespace Tests
             field.SetValue(reminder, DateTime.Now.AddHours(-9));
             operation.Update(reminder, new List<List<SyncStatus>>());
             Assert.True(DateTime.Now - (DateTime)field.GetValue(reminder) < TimeSpan.FromMinutes(1));
+            Wait.ForPopupsToClose();
         }
 
         [Theory]

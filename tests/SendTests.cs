@@ -19,6 +19,7 @@ namespace Tests
         public SendTests(AddinFixture addin)
         {
             this.addin = addin;
+            Wait.ForPopupsToClose();
             addin.WaitForState("AddinStateOk");
         }
 
@@ -115,6 +116,7 @@ namespace Tests
             }
             finally
             {
+                Wait.ForPopupsToClose();
                 addin.Agent.Set("quota", "1073741824");
             }
             WaitIn("sent", "over quota", 40);

@@ -15,6 +15,7 @@ namespace Tests
         public StartTests(AddinFixture addin)
         {
             this.addin = addin;
+            Wait.ForPopupsToClose();
         }
 
         [Fact]

@@ -180,6 +180,18 @@ namespace Tests
 
     public static class Wait
     {
+        /// <summary>
+        /// Cuts the popups' stay short and waits until they are gone: each runs on a thread of its
+        /// own, and libgdiplus does not lay out text on two threads at once safely.
+        /// </summary>
+        public static void ForPopupsToClose()
+        {
+            Func<FormPopup[]> popups = () => Application.OpenForms.Cast<Form>().OfType<FormPopup>().ToArray();
+            foreach (var popup in popups()) popup.timerStayOpenedAnimation.Interval = 10;
+            Until(() => popups().Length == 0, 15);
+        }
+
+
         public static void Until(Func<bool> condition, int seconds, Func<string> failure = null)
         {
             var clock = Stopwatch.StartNew();
