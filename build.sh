@@ -8,6 +8,6 @@ if [ "${1:-}" = test ]; then
   cd tests/bin/Debug/net48
   # WinForms under Mono and Xvfb is not safe across threads (the add-in shows its popups on threads
   # of their own); a run that fails is run once more, and the second run decides.
-  run() { MONO_IOMAP=all timeout 900 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll -noshadow; }
+  run() { MONO_IOMAP=all MONO_WINFORMS_XIM_STYLE=disabled timeout 900 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Tests.dll -noshadow; }
   run || { echo "test run failed; running it once more"; run; }
 fi

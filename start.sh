@@ -8,7 +8,7 @@ exe="$here/stubs/OutlookHost/bin/Debug/net48/OutlookHost.exe"
 if [ ! -f "$exe" ] || [ -n "$(find "$here/src" "$here/stubs" -newer "$exe" \( -name '*.cs' -o -name '*.resx' -o -name '*.html' \) -print -quit)" ]; then
   dotnet build "$here/stubs/OutlookHost/OutlookHost.csproj" -nologo -v q >&2
 fi
-export AGENT_APP_PATH="$here/stubs/agent" MONO_IOMAP=all
+export AGENT_APP_PATH="$here/stubs/agent" MONO_IOMAP=all MONO_WINFORMS_XIM_STYLE=disabled
 python3 "$AGENT_APP_PATH/agent.py" serve >&2 &
 agent=$!
 trap 'kill $agent 2>/dev/null || true' EXIT
