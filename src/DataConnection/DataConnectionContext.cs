@@ -245,14 +245,14 @@ namespace AgentOutlookAddIn.DataConnection
             WebRequest webReq = CreateRequest(method, uri, content);
             using (WebResponse webResp = webReq.GetResponse())
             {
-            if (webResp == null)
-            {
-                throw new WebException("Response is empty");
-            }
-            // The token is replaced only when the response actually carries one.
-            if (webResp.Headers["X-BELTAZA-TOKEN"] != null)
-                token = webResp.Headers["X-BELTAZA-TOKEN"];
-            return new StreamReader(webResp.GetResponseStream()).ReadToEnd().Trim();
+                if (webResp == null)
+                {
+                    throw new WebException("Response is empty");
+                }
+                // The token is replaced only when the response actually carries one.
+                if (webResp.Headers["X-BELTAZA-TOKEN"] != null)
+                    token = webResp.Headers["X-BELTAZA-TOKEN"];
+                return new StreamReader(webResp.GetResponseStream()).ReadToEnd().Trim();
             }
         }
 
