@@ -175,7 +175,7 @@ namespace Microsoft.Office.Interop.Outlook
         public Selection Selection { get; set; }
     }
 
-    public class Selection : IEnumerable
+    public class Selection
     {
         private readonly List<object> items;
 
@@ -186,7 +186,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public int Count { get { return items.Count; } }
         public object this[int index] { get { return items[index - 1]; } }
-        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
 
     public interface MAPIFolder
@@ -223,7 +222,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public int Count { get { return items.Count; } }
         public object this[int index] { get { return items[index - 1]; } }
-        public object GetFirst() { return items.FirstOrDefault(); }
         public object GetLast() { return items.LastOrDefault(); }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
