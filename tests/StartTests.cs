@@ -72,16 +72,22 @@ namespace Tests
         [Fact]
         public void LanguageChangesReachTheRibbonAndTheMailFormatter()
         {
+            var french = LocaleLanguage.ResourceManager.GetString("ATTACH_FILES", new System.Globalization.CultureInfo("fr"));
+            var german = string.Format(LocaleLanguage.ResourceManager.GetString("FILES_SHARED____P1_CLOUD_DRIVE", new System.Globalization.CultureInfo("de")), LocaleLanguage.CLOUD_DRIVE);
+            Assert.NotEqual("Attach Files", french);
+            Assert.NotEqual("Files shared with Cloud Drive", german);
             try
             {
                 addin.Agent.Set("language", "fr");
-                Wait.Until(() => LocaleLanguage.Culture != null && LocaleLanguage.Culture.Name == "fr-FR", 10);
-                Wait.Until(() => addin.Host.Module.adxRibbonTab.Caption == LocaleLanguage.PRODUCT_NAME, 10);
+                Wait.Until(() => addin.Run("ribbon").Contains("menu: " + french + ":"), 10);
 
                 addin.Agent.Set("emailLanguage", "de");
-                var german = new System.Globalization.CultureInfo("de-DE").DateTimeFormat.MonthNames[2];
+                var month = new System.Globalization.CultureInfo("de-DE").DateTimeFormat.MonthNames[2];
                 Wait.Until(() => ((System.Globalization.DateTimeFormatInfo)AgentOutlookAddIn.MailFormatterLocalizer.getLocalizer()
-                    .GetFormat(typeof(System.Globalization.DateTimeFormatInfo))).MonthNames[2] == german, 10);
+                    .GetFormat(typeof(System.Globalization.DateTimeFormatInfo))).MonthNames[2] == month, 10);
+                addin.Run("compose html");
+                addin.Run("attach " + addin.NewFile("report.pdf", 10));
+                Assert.Contains(german, addin.Host.Current.HTMLBody);
             }
             finally
             {
