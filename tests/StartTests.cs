@@ -157,8 +157,7 @@ namespace Tests
             addin.Run("compose html");
             Assert.Equal("AddinStateOk", addin.State);
 
-            var stranger = new Microsoft.Office.Interop.Outlook.Inspector(addin.Host.App.CreateMailItem(Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML));
-            addin.Host.Module.adxRibbonTab.RaisePropertyChanging(AddinExpress.MSO.ADXRibbonControlPropertyType.Enabled, stranger, true);
+            addin.Run("mapi html");
             Assert.Equal("AddinStateNotSupported", addin.State);
             Assert.Contains("(hidden)", addin.Run("ribbon"));
 

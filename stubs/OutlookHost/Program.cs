@@ -82,7 +82,8 @@ namespace OutlookHost
             switch (command)
             {
                 case "compose":
-                    Open(app.CreateMailItem(arg == "plain" ? OlBodyFormat.olFormatPlain : arg == "rtf" ? OlBodyFormat.olFormatRichText : OlBodyFormat.olFormatHTML));
+                case "mapi":
+                    Open(app.CreateMailItem(arg == "plain" ? OlBodyFormat.olFormatPlain : arg == "rtf" ? OlBodyFormat.olFormatRichText : OlBodyFormat.olFormatHTML), command == "compose");
                     break;
                 case "reply":
                     Open((app.ActiveInspector() != null ? Current : app.CreateMailItem(OlBodyFormat.olFormatHTML)).Reply());
@@ -158,10 +159,13 @@ namespace OutlookHost
             }
         }
 
-        private void Open(MailItem mail)
+        /// <summary>
+        /// A Simple MAPI caller's window (activate false) gets no InspectorActivate before the tab's Enabled check.
+        /// </summary>
+        private void Open(MailItem mail, bool activate = true)
         {
             var inspector = app.Display(mail);
-            events.RaiseInspectorActivate(inspector, "Drafts");
+            if (activate) events.RaiseInspectorActivate(inspector, "Drafts");
             module.adxRibbonTab.RaisePropertyChanging(ADXRibbonControlPropertyType.Enabled, inspector, true);
             output.WriteLine("composing " + mail.BodyFormat + " mail " + mail.EntryID);
         }
