@@ -147,7 +147,7 @@ namespace Tests
             using (dialogs)
                 addin.Run("click settings");
             addin.Agent.Set("enabled", "true");
-            Assert.Contains(LocaleLanguage.IS_DISABLED, dialogs.Seen[0]);
+            Assert.Contains(string.Format(LocaleLanguage.CLOUD_DRIVE_ADDIN___P1_CLOUD_DRIVE, LocaleLanguage.CLOUD_DRIVE) + " " + LocaleLanguage.IS_DISABLED + ".", dialogs.Seen[0]);
             addin.WaitForState("AddinStateOk");
         }
 

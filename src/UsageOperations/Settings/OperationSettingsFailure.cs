@@ -10,7 +10,7 @@ namespace AgentOutlookAddIn.UsageOperations.Settings
     {
         public void ShowDialog()
         {
-            MessageBox.Show(string.Format(LocaleLanguage.CLOUD_DRIVE_ADDIN___P1_CLOUD_DRIVE, LocaleLanguage.CLOUD_DRIVE)+LocaleLanguage.IS_DISABLED + "." ,
+            MessageBox.Show(string.Format(LocaleLanguage.CLOUD_DRIVE_ADDIN___P1_CLOUD_DRIVE, LocaleLanguage.CLOUD_DRIVE) + " " + LocaleLanguage.IS_DISABLED + "." ,
                 string.Format(LocaleLanguage.CLOUD_DRIVE_ADDIN___P1_CLOUD_DRIVE, LocaleLanguage.CLOUD_DRIVE));
         }
     }
