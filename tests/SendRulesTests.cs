@@ -143,7 +143,7 @@ namespace Tests
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);
             Assert.NotEqual(earlier, field.GetValue(reminder));
-            Wait.ForPopupsToClose();
+            Wait.ForPopupsToClose(true);
 
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);
@@ -152,7 +152,7 @@ namespace Tests
             field.SetValue(reminder, DateTime.Now.AddHours(-9));
             operation.Update(reminder, new List<List<SyncStatus>>());
             Assert.True(DateTime.Now - (DateTime)field.GetValue(reminder) < TimeSpan.FromMinutes(1));
-            Wait.ForPopupsToClose();
+            Wait.ForPopupsToClose(true);
         }
 
         [Theory]

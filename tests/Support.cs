@@ -182,13 +182,19 @@ namespace Tests
     {
         /// <summary>
         /// Cuts the popups' stay short and waits until they are gone: each runs on a thread of its
-        /// own, and libgdiplus does not lay out text on two threads at once safely.
+        /// own, and libgdiplus does not lay out text on two threads at once safely. A popup opens a
+        /// moment after it is made; with opening, one is waited for first.
         /// </summary>
-        public static void ForPopupsToClose()
+        public static void ForPopupsToClose(bool opening = false)
         {
             Func<FormPopup[]> popups = () => Application.OpenForms.Cast<Form>().OfType<FormPopup>().ToArray();
-            foreach (var popup in popups()) popup.timerStayOpenedAnimation.Interval = 10;
-            Until(() => popups().Length == 0, 15);
+            if (opening) Until(() => popups().Length > 0, 15);
+            Until(() =>
+            {
+                var open = popups();
+                foreach (var popup in open) popup.timerStayOpenedAnimation.Interval = 10;
+                return open.Length == 0;
+            }, 15);
         }
 
 
