@@ -49,14 +49,14 @@ namespace AgentOutlookAddIn
                 // Frame 1 is the caller of Log. File name and line number come back empty or 0
                 // without debug symbols.
                 StackFrame frame = new StackFrame(1, true);
-                writeToFile(DateTime.Now.ToString("dd/MM hh:mm:ss") + " " + priority + ": " + message + " [" + frame.GetMethod().Name + " @ " + frame.GetFileName() + " " + frame.GetFileLineNumber() + " ]\r\n");
+                writeToFile(DateTime.Now.ToString("dd/MM HH:mm:ss") + " " + priority + ": " + message + " [" + frame.GetMethod().Name + " @ " + frame.GetFileName() + " " + frame.GetFileLineNumber() + " ]\r\n");
             }
         }
         public void Log(Exception e)
         {
             if (!ShouldLog(LogPriority.Error))
                 return;
-            writeToFile(DateTime.Now.ToString("dd/MM hh:mm:ss") + " " + e + "\r\n");
+            writeToFile(DateTime.Now.ToString("dd/MM HH:mm:ss") + " " + e + "\r\n");
         }
 
         public void Log(LogPriority priority, string message, List<object> objectToDump)

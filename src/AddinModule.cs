@@ -215,16 +215,16 @@ namespace AgentOutlookAddIn
                     e.Cancel = isCanceled;
                     if (issMailMoved && movedMail != null)
                     {
-                        // Queued mails are matched by MailId, so a mail sent twice is queued only
-                        // once.
-                        if (!mailsOnSync.Exists(x => x.MetaAttachmentsData.MailId == movedMail.MetaAttachmentsData.MailId))
-                        {
-                            mailsOnSync.Add(movedMail);
-                        }
-                        // The timer is reset under lockTimer so it cannot change while a tick is
-                        // still running.
+                        // The queue and the timer are changed under lockTimer so neither changes
+                        // while a tick is still running.
                         lock (lockTimer)
                         {
+                            // Queued mails are matched by MailId, so a mail sent twice is queued only
+                            // once.
+                            if (!mailsOnSync.Exists(x => x.MetaAttachmentsData.MailId == movedMail.MetaAttachmentsData.MailId))
+                            {
+                                mailsOnSync.Add(movedMail);
+                            }
                             timerSendMails.Interval = MIN_TIMER_INTERVAL;
                             timerSendMails.Start();
                         }
@@ -358,7 +358,8 @@ namespace AgentOutlookAddIn
                     {
                         // Queued entries are assumed to have MetaAttachmentsData, because
                         // LoadAddinMails and ItemSend read it before adding them.
-                        mailsOnSync.RemoveAll(x => mail.MetaAttachmentsData.MailId == x.MetaAttachmentsData.MailId);
+                        lock (lockTimer)
+                            mailsOnSync.RemoveAll(x => mail.MetaAttachmentsData.MailId == x.MetaAttachmentsData.MailId);
                     }
                 }
 
@@ -681,9 +682,10 @@ namespace AgentOutlookAddIn
                         catch (Exception)
                         {
                             AddinLogger.Instance.Log(AddinLogger.LogPriority.Debug, "Got error on email send of regular email.");
-                            // Each failed send adds one more Elapsed handler, so several failures
-                            // lead to several handlers per tick.
+                            // The Elapsed handler is taken off before it is added, so several
+                            // failures still leave one handler per tick.
                             this.timerForRegularEmailSenderFromOutbox.Enabled = true;
+                            this.timerForRegularEmailSenderFromOutbox.Elapsed -= new System.Timers.ElapsedEventHandler(this.timerForRegularEmailSenderFromOutbox_OnTick);
                             this.timerForRegularEmailSenderFromOutbox.Elapsed += new System.Timers.ElapsedEventHandler(this.timerForRegularEmailSenderFromOutbox_OnTick);
                             this.timerForRegularEmailSenderFromOutbox.Start();
                         }

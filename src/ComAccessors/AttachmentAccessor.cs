@@ -90,10 +90,18 @@ namespace AgentOutlookAddIn.ComAccessors
 		{
 			get
 			{
-				return
-					new Cid(
-						(string)
-						attachment.PropertyAccessor.GetProperty(PR_ATTACH_CONTENT_ID));
+				// An attachment without a content id throws on the read; it counts as an empty id.
+				try
+				{
+					return
+						new Cid(
+							(string)
+							attachment.PropertyAccessor.GetProperty(PR_ATTACH_CONTENT_ID));
+				}
+				catch (Exception)
+				{
+					return new Cid(String.Empty);
+				}
 			}
 			set
 			{

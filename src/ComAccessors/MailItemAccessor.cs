@@ -29,7 +29,7 @@ namespace AgentOutlookAddIn.ComAccessors
         public enum IconType { Envelope = 0, Error = 266 };
 
         /// <summary>
-        /// Not synchronized, yet finalizers run on the finalizer thread while constructors run
+        /// Locked on itself, because finalizers run on the finalizer thread while constructors run
         /// elsewhere.
         /// </summary>
         static Dictionary<MailItem, int> objectCollector = new Dictionary<MailItem, int>();
@@ -38,6 +38,7 @@ namespace AgentOutlookAddIn.ComAccessors
 
         public MailItemAccessor(MailItem _outlookMailItem)
         {
+            lock (objectCollector)
             if(objectCollector.ContainsKey(_outlookMailItem))
             {
                 objectCollector[_outlookMailItem] = objectCollector[_outlookMailItem] + 1;
@@ -294,6 +295,7 @@ namespace AgentOutlookAddIn.ComAccessors
         {
             if (outlookMailItem != null)
             {
+                lock (objectCollector)
                 if (objectCollector.ContainsKey(outlookMailItem))
                 {
                     if (objectCollector[outlookMailItem] == 1)
