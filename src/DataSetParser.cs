@@ -56,15 +56,15 @@ namespace AgentOutlookAddIn
 
         public static XElement GetElementWithAtt(XElement element, string att, string value)
         {
-            // Throws if a matching att has no val child. Also throws on a null element, unlike
+            // A matching att without a val child is skipped. Throws on a null element, unlike
             // GetElementByAtt.
-            return element.Descendants().FirstOrDefault(x => x.Name == "att" && x.Attribute("id").Value == att && x.Element("val").Value == value);
+            return element.Descendants().FirstOrDefault(x => x.Name == "att" && x.Attribute("id").Value == att && (string)x.Element("val") == value);
         }
 
         public static XElement GetElementByVal(XElement element, string value)
         {
-            // Checks every descendant, so any element missing an id attribute throws.
-            return element.Descendants().FirstOrDefault(x => x.Attribute("id").Value == value);
+            // Checks every descendant; one without an id attribute is skipped.
+            return element.Descendants().FirstOrDefault(x => (string)x.Attribute("id") == value);
         }
         
         public static string GetValByAtt(XDocument document, string att)

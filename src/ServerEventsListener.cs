@@ -135,8 +135,10 @@ namespace AgentOutlookAddIn
             // Registration finishes before the thread starts, so the first consume request follows
             // all registrations.
             RegisterToServerEvents(attachedFilesPath);
-            // IsBackground is left false, so this is a foreground thread.
+            // A background thread, so the endless listening loop does not keep the host's process
+            // alive when it closes.
             Thread eventListeningThread = new Thread(startListening);
+            eventListeningThread.IsBackground = true;
             eventListeningThread.Start();
         }
     }

@@ -59,20 +59,20 @@ namespace AgentOutlookAddIn {
         public static XElement GetElementWithAttInDs(XElement element, string att, string value) {
 
             // Unlike GetElementByAttInDs this returns the att element itself, not its payload. A
-            // null element throws, and an att whose id matches but which has no "val" child
-            // throws.
+            // null element throws, and an att whose id matches but which has no "val" child is
+            // skipped.
             XElement e = element.Descendants()
                 .FirstOrDefault(x => x.Name == "att" &&
                                      x.Attribute("id").Value == att &&
-                                     x.Element("val").Value == value);
+                                     (string)x.Element("val") == value);
             return e;
         }
 
         public static XElement GetElementByValInDs(XElement element, string value) {
-            // Matches any descendant by its "id" attribute regardless of element name; any
-            // descendant without an "id" attribute throws before a match is found.
+            // Matches any descendant by its "id" attribute regardless of element name; a
+            // descendant without an "id" attribute is skipped.
             XElement e = element.Descendants()
-                .FirstOrDefault(x => x.Attribute("id").Value == value );
+                .FirstOrDefault(x => (string)x.Attribute("id") == value );
             return e;
         }
 

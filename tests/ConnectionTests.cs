@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Xml.Linq;
 using AgentOutlookAddIn.DataConnection;
@@ -93,6 +94,15 @@ namespace Tests
             agent.Set("sessions", "none");
             Assert.Throws<DataConnectionDownTempEx>(() => down.Get("/admingui/api/config/gui/language"));
             Assert.False(down.IsUp());
+
+            // A login whose session the agent refuses as well goes down, without logging in again
+            // inside that login.
+            var stale = Connect(new Login(agent));
+            stale.TheConnectionInfoApi = new Login(agent, Enumerable.Repeat<Func<ConnectionInfo>>(
+                () => new ConnectionInfo("stale", agent.Port.ToString(), "portal"), 20).ToArray());
+            agent.Set("sessions", "none");
+            Assert.Throws<DataConnectionDownTempEx>(() => stale.Get("/admingui/api/config/gui/language"));
+            Assert.False(stale.IsUp());
         }
 
         [Fact]

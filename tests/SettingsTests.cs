@@ -42,6 +42,21 @@ namespace Tests
 
             Assert.Equal(PluginSettings.UseModeSettings.always, read.UseMode);
             Assert.Null(read.EmailLanguage);
+            Assert.Equal("", DataSetParser.GetValByAtt(read.Serialize(), "emailLanguage"));
+        }
+
+        [Fact]
+        public void LookupsSkipElementsWithoutAnIdOrAVal()
+        {
+            var services = XElement.Parse(@"<list>
+                <obj><att id=""serviceName""><obj><att id=""kind""><val>sla</val></att></obj></att></obj>
+                <obj><att id=""serviceName""><val>Cloud folders</val></att><att id=""serviceState""><val>OK</val></att></obj></list>");
+            var service = new CloudFolderService();
+            service.Deserialize(services);
+
+            Assert.Equal(CloudFolderService.State.OK, service.CurrentState);
+            Assert.Equal("sla", DataSetParser.GetElementByVal(services, "kind").Value);
+            Assert.Equal("sla", XmlBuilder.GetElementByValInDs(services, "kind").Value);
         }
     }
 }

@@ -138,6 +138,7 @@ namespace AgentOutlookAddIn.DataConnection
         private readonly IDataConnectionContext context;
         private string token;
         private readonly object _useSession = new object();
+        private bool reLoggingIn;
         private const string ERROR_MESSAGE_NOT_LOGGED_IN = "Not logged in";
         private const string ERROR_MESSAGE_NOT_CONNECTED_TO_PORTAL = "Not connected to portal";
 
@@ -173,11 +174,23 @@ namespace AgentOutlookAddIn.DataConnection
             {
                 lock (_useSession)
                 {
-                    context.TheConnectionInfo = context.TheConnectionInfoApi.GetConnectionInfo();
-                    // FetchToken runs inside the lock. That works because C# monitors are
-                    // re-entrant, so CreateRequest can take the same lock again on this thread.
-                    FetchToken();
-                    return true;
+                    // A token fetch that is refused again does not log in once more inside this
+                    // login: the fetch goes down instead of nesting logins without end.
+                    if (reLoggingIn)
+                        return false;
+                    reLoggingIn = true;
+                    try
+                    {
+                        context.TheConnectionInfo = context.TheConnectionInfoApi.GetConnectionInfo();
+                        // FetchToken runs inside the lock. That works because C# monitors are
+                        // re-entrant, so CreateRequest can take the same lock again on this thread.
+                        FetchToken();
+                        return true;
+                    }
+                    finally
+                    {
+                        reLoggingIn = false;
+                    }
                 }
             }
             catch (ConnectionInfoException)
@@ -211,8 +224,7 @@ namespace AgentOutlookAddIn.DataConnection
         {
             int i;
             // On a failure, HandleException gets i - 1, so the first attempt (i = 2) may be
-            // retried but the second (i = 1) never is. A successful retry resets i to
-            // NUMBER_OF_RETRIES, which gives each recovery another full round.
+            // retried but the second (i = 1) never is.
             for (i = NUMBER_OF_RETRIES; i > 0; i--)
             {
                 try
@@ -228,7 +240,6 @@ namespace AgentOutlookAddIn.DataConnection
                     if (HandleException(ex, i - 1))
                     {
                         // retry
-                        i = NUMBER_OF_RETRIES + 1;
                         continue;
                     }
                     // Any failure that cannot be recovered marks the connection down before the
@@ -327,6 +338,11 @@ namespace AgentOutlookAddIn.DataConnection
                     }
                     throw new ProtocolErrorException(errMessage, (WebException)ex);
                 }
+            }
+            // The last attempt's error body is not read, but its response is still closed.
+            else if (ex is WebException && ((WebException)ex).Response != null)
+            {
+                ((WebException)ex).Response.Close();
             }
             return false;
         }

@@ -61,10 +61,10 @@ namespace AgentOutlookAddIn.DataConnection
             catch (ConnectionInfoException)
             {
                 // Doubles only while below the cap: 1000, 2000, … 256000, then one last step to
-                // 512000, where it stays.
+                // the cap of 300000, where it stays.
                 if (timerCheckConnectivity.Interval < MAX_TIMER_INTERVAL)
                 {
-                    timerCheckConnectivity.Interval *= 2;
+                    timerCheckConnectivity.Interval = Math.Min(timerCheckConnectivity.Interval * 2, MAX_TIMER_INTERVAL);
                 }
 
                 timerCheckConnectivity.Start();

@@ -35,8 +35,8 @@ namespace AgentOutlookAddIn.NetworkObjects
 
         public System.Xml.Linq.XElement Serialize()
         {
-            // The result of ToString is discarded, so this check changes nothing; Serialize still
-            // reads EmailLanguage.Id below and fails when EmailLanguage is null.
+            // The result of ToString is discarded, so this check changes nothing; a null
+            // EmailLanguage is written below as an empty val.
             if (EmailLanguage != null)
                 EmailLanguage.ToString();
 
@@ -57,7 +57,7 @@ namespace AgentOutlookAddIn.NetworkObjects
                         new System.Xml.Linq.XElement("val", enabled)
                     ),
                     new System.Xml.Linq.XElement("att", new System.Xml.Linq.XAttribute("id","emailLanguage"),  
-                        new System.Xml.Linq.XElement("val", EmailLanguage.Id)
+                        new System.Xml.Linq.XElement("val", EmailLanguage == null ? null : (object)EmailLanguage.Id)
                     )
                 );
         }
