@@ -54,9 +54,11 @@ namespace AgentOutlookAddIn
 
         private void setTimers()
         {
-            // The timer Elapsed handlers run on thread pool threads and set Top or call Close
-            // directly; this turns off the check that would otherwise throw for those calls.
-            Control.CheckForIllegalCrossThreadCalls = false;
+            // The timer Elapsed handlers set Top or call Close, so they are raised on the form's
+            // own thread, the one that runs its dialog loop.
+            timerOpenAnimation.SynchronizingObject = this;
+            timerCloseAnimation.SynchronizingObject = this;
+            timerStayOpenedAnimation.SynchronizingObject = this;
             // One pixel per 10 ms tick, so the 87-pixel-high form needs at least about 0.87 s to
             // rise fully.
             timerOpenAnimation.Interval = 10;
@@ -99,8 +101,8 @@ namespace AgentOutlookAddIn
 
             // Flush with the right edge and just below the working area's bottom, so the form is
             // hidden until the open animation raises it.
-            this.Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - this.Width,
-                                        Screen.PrimaryScreen.WorkingArea.Height);
+            this.Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - this.Width,
+                                        Screen.PrimaryScreen.WorkingArea.Bottom);
         }
 
         public void animateOpen()
@@ -116,7 +118,7 @@ namespace AgentOutlookAddIn
         {
             // Stops once the whole form sits above the working area's bottom edge, then starts the
             // 30-second hold.
-            if (this.Top <= Screen.PrimaryScreen.WorkingArea.Height - this.Height)
+            if (this.Top <= Screen.PrimaryScreen.WorkingArea.Bottom - this.Height)
             {
                 this.timerOpenAnimation.Stop();
                 this.timerStayOpenedAnimation.Start();
@@ -137,7 +139,7 @@ namespace AgentOutlookAddIn
         {
             // Done once the top edge reaches the working area's bottom, which means the form is
             // fully out of view.
-            if (this.Top >= Screen.PrimaryScreen.WorkingArea.Height)
+            if (this.Top >= Screen.PrimaryScreen.WorkingArea.Bottom)
             {
                 timerCloseAnimation.Stop();
                 this.Close();

@@ -63,7 +63,7 @@ namespace AgentOutlookAddIn
 			tbTotallingMin.Text = Convert.ToString(applicationConfig.ThePluginSettings.TotallingMin);
 			tbExpiryDays.Text = Convert.ToString(applicationConfig.ThePluginSettings.FilesExpiry);
 
-			cbAskMe.Checked = applicationConfig.ThePluginSettings.AskMe;
+			cbAskMeCheckedLast = cbAskMe.Checked = applicationConfig.ThePluginSettings.AskMe;
 
 			// Sets enabled states once more, because CheckedChanged does not fire when a radio's
 			// value does not change.

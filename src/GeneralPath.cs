@@ -32,7 +32,7 @@ namespace AgentOutlookAddIn
 
         public String ToWin(bool driveUpperCase, bool lastSeparator)
         {
-            return (drive != "" ? drive + ":" : "") + "\\" + string.Join("\\", pathSplit.ToArray())  + (lastSeparator ? "\\" : "");
+            return (drive != "" ? (driveUpperCase ? drive.ToUpper() : drive) + ":" : "") + "\\" + string.Join("\\", pathSplit.ToArray())  + (lastSeparator ? "\\" : "");
         }
     }
 }

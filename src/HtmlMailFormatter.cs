@@ -116,7 +116,7 @@ namespace AgentOutlookAddIn
             ((HtmlTextNode)errorHoc.DocumentNode.SelectSingleNode("//td[@id='beltaza.com.error.to']").FirstChild).Text 
                 = Resources.LocaleLanguage.TO + ": " + mail.To;
             ((HtmlTextNode)errorHoc.DocumentNode.SelectSingleNode("//td[@id='beltaza.com.error.sent']").FirstChild).Text 
-                = Resources.LocaleLanguage.CREATED + ": " + mail.CreationTime.ToString("hh:mm MMM dd/yyyy", Resources.LocaleLanguage.Culture);
+                = Resources.LocaleLanguage.CREATED + ": " + mail.CreationTime.ToString("HH:mm MMM dd/yyyy", Resources.LocaleLanguage.Culture);
 
             var OldHeader = mailHtml.DocumentNode.SelectSingleNode("//body");
             var NewHeader = errorHoc.DocumentNode.SelectSingleNode("//table");

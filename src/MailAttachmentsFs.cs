@@ -116,13 +116,12 @@ namespace AgentOutlookAddIn
             int counter = 0;
 
             // Counts up until no file or folder has the name. For example, "a.txt" becomes "a
-            // (1).txt", then "a (2).txt". Replace changes every occurrence of the base name in the
-            // string.
+            // (1).txt", then "a (2).txt". The number goes between the base name and the extension.
             while (Directory.Exists(Path.Combine(folder, ret))
                 || File.Exists(Path.Combine(folder, ret)))
             {
                 string insert = " (" + Convert.ToString(++counter) + ")";
-                ret = name.Replace(Path.GetFileNameWithoutExtension(name), Path.GetFileNameWithoutExtension(name) + insert);
+                ret = Path.GetFileNameWithoutExtension(name) + insert + Path.GetExtension(name);
             }
 
             return ret;

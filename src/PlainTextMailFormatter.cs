@@ -44,9 +44,9 @@ namespace AgentOutlookAddIn
             url = applicationConfig.TheServerType.TheName + "/invitations?share=-1";
             this.header = string.Empty;
 
-            // Text before the marker, plus the marker itself, is the header; only the part after
+            // Text before the marker, plus the marker itself, is the header; everything after
             // the first marker is kept as the body.
-            string[] mailParts = mail.Body.Split(new string[] { url }, StringSplitOptions.None);
+            string[] mailParts = mail.Body.Split(new string[] { url }, 2, StringSplitOptions.None);
 
             if (mailParts.Length > 1)
             {

@@ -59,6 +59,23 @@ namespace Tests
         }
 
         [Fact]
+        public void APlainHeaderEndsAtTheFirstMarkerAndAQuotedOneStaysInTheBody()
+        {
+            var mail = Mail(OlBodyFormat.olFormatPlain, "Dear all");
+            mail.MetaAttachmentsData.Attachments.Add(new metaAttachmentsFile("a.txt", 12));
+            var formatter = new MailFormatterFactory().GetMailFormatter(mail, config);
+            formatter.Analyze();
+            formatter.BuildHeader();
+            mail.Body = mail.Body + "\r\n> " + mail.Body.Replace("\r\n", "\r\n> ");
+
+            var again = new MailFormatterFactory().GetMailFormatter(mail, config);
+            again.Analyze();
+            again.RemoveHeader();
+            Assert.Contains("> *a.txt", mail.Body);
+            Assert.EndsWith("> Dear all", mail.Body);
+        }
+
+        [Fact]
         public void ANameAlreadyInThePendingFolderGetsANumber()
         {
             var mail = Mail(OlBodyFormat.olFormatHTML, "");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using AgentOutlookAddIn;
 using AgentOutlookAddIn.ComAccessors;
@@ -143,7 +144,15 @@ namespace Tests
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);
             Assert.NotEqual(earlier, field.GetValue(reminder));
+            // The popup's animation runs on its own thread, the one that runs its dialog loop.
+            FormPopup popup = null;
+            Wait.Until(() => (popup = System.Windows.Forms.Application.OpenForms.OfType<FormPopup>().FirstOrDefault(f => f.IsHandleCreated && f.Visible)) != null, 15);
+            int ticks = 0;
+            bool elsewhere = false;
+            popup.timerCloseAnimation.Elapsed += (s, e) => { ticks++; elsewhere |= popup.InvokeRequired; };
             Wait.ForPopupsToClose(true);
+            Assert.True(ticks > 0);
+            Assert.False(elsewhere);
 
             field.SetValue(reminder, earlier);
             operation.Update(reminder, errors);

@@ -15,7 +15,8 @@ namespace AgentOutlookAddIn.Gui.Forms
 
         public bool ShowDialog()
         {
-            return this.form.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+            using (this.form)
+                return this.form.ShowDialog() == System.Windows.Forms.DialogResult.OK;
         }
 
     }

@@ -57,7 +57,7 @@ namespace AgentOutlookAddIn.UsageOperations.Attach
             MailAttacher mailAttacher = new MailAttacher(serverCommunication, mail, applicationConfig);
             if (askMeValidatorForAddinAttachments.Execute(mail, true))
             {
-                mailAttacher.AttachLocalFiles(gui.FileDialog.FileNames);
+                mailAttacher.AttachLocalFiles(fileNames);
                 mail.SaveMetaAttachments();
             }
         }
